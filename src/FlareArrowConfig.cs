@@ -3,7 +3,6 @@ using Jotunn.Configs;
 using Jotunn.Entities;
 using Jotunn.Extensions;
 using Jotunn.Managers;
-using Jotunn.Utils;
 using UnityEngine;
 
 namespace FlareArrow
