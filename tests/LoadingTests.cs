@@ -28,8 +28,7 @@ namespace FlareArrow.Tests
         public void AnEditedFileIsReadOnTheNextStartWithItsRangesAndFaults()
         {
             Run.Start();
-            string path = Path.Combine(BepInEx.Paths.ConfigPath, "com.flarearrow.mod.cfg");
-            File.WriteAllText(path, Run.ConfigText()
+            File.WriteAllText(Run.ConfigFile, Run.ConfigText()
                 .Replace("Flare Brightness = 2\n", "Flare Brightness = 5\n")
                 .Replace("Flare Fade Duration Seconds = 2.5\n", "Flare Fade Duration Seconds = 0\n")
                 .Replace("Flare Falloff Distance = 500\n", "Flare Falloff Distance = 5000\n")

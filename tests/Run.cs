@@ -18,7 +18,9 @@ namespace FlareArrow.Tests
             Host.Start(dedicated, wind);
         }
 
-        public static string ConfigText() => File.ReadAllText(Path.Combine(Paths.ConfigPath, "com.flarearrow.mod.cfg"));
+        public static string ConfigFile => Path.Combine(Paths.ConfigPath, "com.flarearrow.mod.cfg");
+
+        public static string ConfigText() => File.ReadAllText(ConfigFile);
 
         public static void Frames(int count)
         {

@@ -139,9 +139,9 @@ namespace UnityEngine
             var component = (Component)System.Activator.CreateInstance(type);
             component.gameObject = this;
             components.Add(component);
-            if (activeInHierarchy)
+            if (activeInHierarchy && component is MonoBehaviour behaviour)
             {
-                Awaken(this);
+                Wake(behaviour);
             }
             return component;
         }
@@ -176,12 +176,17 @@ namespace UnityEngine
             {
                 foreach (MonoBehaviour behaviour in each.components.OfType<MonoBehaviour>().ToList())
                 {
-                    if (!behaviour.awake)
-                    {
-                        behaviour.awake = true;
-                        Call(behaviour, "Awake");
-                    }
+                    Wake(behaviour);
                 }
+            }
+        }
+
+        private static void Wake(MonoBehaviour behaviour)
+        {
+            if (!behaviour.awake)
+            {
+                behaviour.awake = true;
+                Call(behaviour, "Awake");
             }
         }
 
