@@ -21,6 +21,7 @@ namespace FlareArrow
         private ParticleSystem _particleSystem = null!;
         private GameObject _glowOrb = null!;
         private Renderer _glowOrbRenderer = null!;
+        private Material? _glowMaterial;
         private bool _glowOrbHasEmission;
         private float _originalGravity;
         private bool _hasReachedApex;
@@ -126,7 +127,7 @@ namespace FlareArrow
             Shader glowShader = Shader.Find("Standard") ?? Shader.Find("Sprites/Default");
             if (glowShader != null)
             {
-                var glowMaterial = new Material(glowShader);
+                var glowMaterial = _glowMaterial = new Material(glowShader);
                 glowMaterial.color = GlowColor;
                 _glowOrbHasEmission = glowMaterial.HasProperty(EmissionColorId);
                 if (_glowOrbHasEmission)
@@ -342,6 +343,15 @@ namespace FlareArrow
                         emission.enabled = false;
                     }
                 }
+            }
+        }
+
+        // The orb's material was created here, so it is destroyed with the arrow.
+        private void OnDestroy()
+        {
+            if (_glowMaterial != null)
+            {
+                Destroy(_glowMaterial);
             }
         }
 

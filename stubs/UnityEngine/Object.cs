@@ -1,5 +1,5 @@
 // Stand-in for Unity's scene objects: GameObject, Component, Transform, Behaviour and MonoBehaviour, with
-// Instantiate, Destroy, and Awake and Update called by name as the engine does. Nothing is drawn.
+// Instantiate, Destroy, and Awake, Update and OnDestroy called by name as the engine does. Nothing is drawn.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -43,7 +43,15 @@ namespace UnityEngine
                 {
                     each.destroyed = true;
                     GameObject.all.Remove(each);
+                    foreach (MonoBehaviour behaviour in each.components.OfType<MonoBehaviour>().Where(b => b.awake))
+                    {
+                        GameObject.Call(behaviour, "OnDestroy");
+                    }
                 }
+            }
+            else
+            {
+                obj.destroyed = true;
             }
         }
 
