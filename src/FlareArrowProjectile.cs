@@ -96,13 +96,13 @@ namespace FlareArrow
                         Destroy(behaviour);
                     }
                 }
-                _light.color = new Color(1f, 0.55f, 0.15f);
+                _light.color = GlowColor;
             }
             else
             {
                 _light = gameObject.AddComponent<Light>();
                 _light.type = LightType.Point;
-                _light.color = new Color(1f, 0.55f, 0.15f);
+                _light.color = GlowColor;
             }
             // The light stays off during the climb and turns on only at apex.
             _light.enabled = false;
