@@ -9,8 +9,8 @@ namespace FlareArrow
         /// Reads Projectile's private velocity by reflection. If the field isn't found this is
         /// null, and every velocity write is skipped while gravity and light still change.
         /// </summary>
-        private static readonly FieldInfo VelocityField =
-            typeof(Projectile).GetField("m_vel", BindingFlags.Instance | BindingFlags.NonPublic)!;
+        private static readonly FieldInfo? VelocityField =
+            typeof(Projectile).GetField("m_vel", BindingFlags.Instance | BindingFlags.NonPublic);
 
         private static readonly int EmissionColorId = Shader.PropertyToID("_EmissionColor");
         private static readonly Color GlowColor = new(1f, 0.55f, 0.15f);
@@ -302,8 +302,7 @@ namespace FlareArrow
             }
 
             // _light.enabled turns false when the fade finishes, which also ends the spit bursts.
-            // The check comes before the dedicated-server test would short-circuit the light
-            // access.
+            // The dedicated-server test comes first, so it short-circuits the light access.
             if (_hasReachedApex && !_isDedicatedServer && _light.enabled && _particleSystem != null && FlareArrowConfig.SparkEmissionRateMultiplier.Value > 0f && _airborneTime >= _nextSpitTime)
             {
                 // Burst size scales with the configured emission rate.
